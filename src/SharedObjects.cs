@@ -53,7 +53,7 @@ namespace Z_Notifier
         public static string checkUpdatesOnStart = "1";
 
         // Mail and templates
-        public static ZimbraAccount zAccount = new ZimbraAccount();
+        public static Zimbra zAccount = new Zimbra();
         public static long lastRead = 0;
         public static List<string> folderIds = new List<string>();
         public static List<string> apptFoldersIds = new List<string>();

@@ -9,7 +9,7 @@ using System.Security.Cryptography;
 using System.Collections.Generic;
 
 namespace Z_Notifier {
-    public class ZimbraAccount {
+    public class Zimbra {
         // A private variables
         private string servicePath;
 
@@ -72,8 +72,22 @@ namespace Z_Notifier {
         /// </summary>
         public string proxyHost { get; }
 
+        /// <summary>
+        /// true while the server waits for a two-factor code (or a trusted device) before it
+        /// gives a full session
+        /// </summary>
+        public bool requireTwoFactorAutentication { get; set; }
+
+        /// <summary>
+        /// trusted device token and device id, given by the server when a code is accepted with
+        /// the device trusted
+        /// </summary>
+        public string trustedToken { get; set; } = "";
+
+        public string deviceId { get; set; } = "";
+
         // Constructor
-        public ZimbraAccount() {
+        public Zimbra() {
             ssl = false;
             protocol = ssl ? "https://" : "http://";
             host = "";
@@ -87,7 +101,7 @@ namespace Z_Notifier {
             proxyHost = "";
         }
 
-        public ZimbraAccount(bool ssl, string host, int port, string username, string password, string preauthKey = "", string proxyHost = "") {
+        public Zimbra(bool ssl, string host, int port, string username, string password, string preauthKey = "", string proxyHost = "") {
             this.ssl = ssl;
             this.protocol = ssl ? "https://" : "http://";
             this.host = host;
@@ -96,6 +110,7 @@ namespace Z_Notifier {
             this.password = password;
             this.preauthKey = preauthKey;
             this.servicePath = protocol + this.host + ":" + this.port + "/service/soap";
+            this.proxyHost = proxyHost;
             // Signs in during construction. servicePath must already be set because request()
             // posts to it.
             this.zmAuthToken = getZMAuthToken();
@@ -106,11 +121,9 @@ namespace Z_Notifier {
             // The token is embedded in this URL. refreshAuthToken rebuilds it whenever the token
             // changes.
             this.webmailUrlAuth = protocol + this.host + ":" + this.port + "/?auth=qp&zauthtoken=" + this.zmAuthToken;
-
-            this.proxyHost = proxyHost;
         }
 
-        private string getZMAuthToken() {
+        private string getZMAuthToken(string code = "", string trustedToken = "", string deviceId = "") {
             try {
                 StringBuilder strb = new StringBuilder();
                 strb.Append("<?xml version=\"1.0\" encoding=\"utf-8\" ?>");
@@ -121,7 +134,9 @@ namespace Z_Notifier {
                 strb.Append("</context>");
                 strb.Append("</soap:Header>");
                 strb.Append("<soap:Body>");
-                strb.Append("<AuthRequest xmlns=\"urn:zimbraAccount\">");
+                // A code asks the server to trust this device, so later sign-ins can send the
+                // trusted token and device id it gives back instead of a new code.
+                strb.Append("<AuthRequest xmlns=\"urn:zimbraAccount\"" + (code != "" ? " deviceTrusted=\"1\"" : "") + ">");
                 strb.Append("<account by=\"name\">" + System.Security.SecurityElement.Escape(this.username) + "</account>");
                 // A non-empty password always wins. preauthKey is used only when password is "".
                 if (this.password != "") strb.Append("<password>" + System.Security.SecurityElement.Escape(this.password) + "</password>");
@@ -143,6 +158,8 @@ namespace Z_Notifier {
                     strb.Append("<preauth timestamp=\"" + timestamp + "\" expires=\"0\">" + this.generateToken(timestamp) + "</preauth>");
 
                 }
+                if (code != "") strb.Append("<twoFactorCode>" + System.Security.SecurityElement.Escape(code) + "</twoFactorCode>");
+                else if (trustedToken != "" && deviceId != "") strb.Append("<trustedToken>" + System.Security.SecurityElement.Escape(trustedToken) + "</trustedToken><deviceId>" + System.Security.SecurityElement.Escape(deviceId) + "</deviceId>");
                 strb.Append("</AuthRequest>");
                 strb.Append("</soap:Body>");
                 strb.Append("</soap:Envelope>");
@@ -150,6 +167,13 @@ namespace Z_Notifier {
                 string auth = this.request(strb.ToString());
 
                 XDocument doc = XDocument.Parse(auth);
+                this.requireTwoFactorAutentication = doc.Descendants().Any(p => p.Name.LocalName == "twoFactorAuthRequired" && p.Value == "true");
+                XElement trusted = doc.Descendants().FirstOrDefault(p => p.Name.LocalName == "trustedToken");
+                XElement device = doc.Descendants().FirstOrDefault(p => p.Name.LocalName == "deviceId");
+                if (trusted != null && device != null) {
+                    this.trustedToken = trusted.Value;
+                    this.deviceId = device.Value;
+                }
                 // First() throws when the response has no authToken element. The catch below turns
                 // that, and any network failure, into "".
                 var token = doc.Descendants().Where(p => p.Name.LocalName == "authToken").First().Value;
@@ -167,14 +191,22 @@ namespace Z_Notifier {
         /// authenticated webmail URL is rebuilt so it carries the new token.
         /// </summary>
         public bool refreshAuthToken() {
-            string auth = this.getZMAuthToken();
+            return this.refreshAuthToken("", this.trustedToken, this.deviceId);
+        }
+
+        /// <summary>
+        /// Signs in again sending a two-factor code, or a trusted token with its device id. True
+        /// only when the answer is a full session.
+        /// </summary>
+        public bool refreshAuthToken(string code, string trustedToken, string deviceId) {
+            string auth = this.getZMAuthToken(code, trustedToken, deviceId);
 
             if (auth == "")
                 return false;
 
             this.zmAuthToken = auth;
             this.webmailUrlAuth = this.protocol + this.host + ":" + this.port + "/?auth=qp&zauthtoken=" + this.zmAuthToken;
-            return true;
+            return !this.requireTwoFactorAutentication;
         }
 
         /// <summary>
@@ -471,7 +503,7 @@ namespace Z_Notifier {
                 strb.Append("<SaveDraftRequest xmlns=\"urn:zimbraMail\">");
 
                 // Message
-                string msg = "<m su=\"" + ZimbraAccount.clearHTML(tempMsg.subject) + "\"";
+                string msg = "<m su=\"" + Zimbra.clearHTML(tempMsg.subject) + "\"";
                 // Sending an id updates that existing draft instead of creating a new one.
                 if (tempMsg.id != "")
                     msg += " id=\"" + tempMsg.id + "\"";
@@ -516,15 +548,15 @@ namespace Z_Notifier {
                 if (tempMsg.format == EmailFormat.HTML) {
                     strb.Append("<mp ct=\"multipart/alternative\">");
                     strb.Append("<mp ct=\"text/plain\">");
-                    strb.Append("<content>" + ZimbraAccount.clearHTML(tempMsg.text) + "</content>");
+                    strb.Append("<content>" + Zimbra.clearHTML(tempMsg.text) + "</content>");
                     strb.Append("</mp>");
                     strb.Append("<mp ct=\"text/html\">");
-                    strb.Append("<content>" + ZimbraAccount.clearHTML(tempMsg.html) + "</content>");
+                    strb.Append("<content>" + Zimbra.clearHTML(tempMsg.html) + "</content>");
                     strb.Append("</mp>");
                     strb.Append("</mp>");
                 } else {
                     strb.Append("<mp ct=\"text/plain\">");
-                    strb.Append("<content>" + ZimbraAccount.clearHTML(tempMsg.text) + "</content>");
+                    strb.Append("<content>" + Zimbra.clearHTML(tempMsg.text) + "</content>");
                     strb.Append("</mp>");
                 }
 
@@ -593,7 +625,7 @@ namespace Z_Notifier {
                 strb.Append("<SendMsgRequest xmlns=\"urn:zimbraMail\">");
 
                 // Message
-                string msg = "<m su=\"" + ZimbraAccount.clearHTML(tempMsg.subject) + "\"";
+                string msg = "<m su=\"" + Zimbra.clearHTML(tempMsg.subject) + "\"";
                 // "!" flags high priority and "?" flags low. searchMessage reads the same flags
                 // back.
                 if (tempMsg.priority == EmailPriority.high)
@@ -637,15 +669,15 @@ namespace Z_Notifier {
                 if (tempMsg.format == EmailFormat.HTML) {
                     strb.Append("<mp ct=\"multipart/alternative\">");
                     strb.Append("<mp ct=\"text/plain\">");
-                    strb.Append("<content>" + ZimbraAccount.clearHTML(tempMsg.text) + "</content>");
+                    strb.Append("<content>" + Zimbra.clearHTML(tempMsg.text) + "</content>");
                     strb.Append("</mp>");
                     strb.Append("<mp ct=\"text/html\">");
-                    strb.Append("<content>" + ZimbraAccount.clearHTML(tempMsg.html) + "</content>");
+                    strb.Append("<content>" + Zimbra.clearHTML(tempMsg.html) + "</content>");
                     strb.Append("</mp>");
                     strb.Append("</mp>");
                 } else {
                     strb.Append("<mp ct=\"text/plain\">");
-                    strb.Append("<content>" + ZimbraAccount.clearHTML(tempMsg.text) + "</content>");
+                    strb.Append("<content>" + Zimbra.clearHTML(tempMsg.text) + "</content>");
                     strb.Append("</mp>");
                 }
 
@@ -964,7 +996,7 @@ namespace Z_Notifier {
 
                     XElement nameEl = identity.Descendants().Where(p => p.Name.LocalName == "a" && p.Attribute("name").Value == "zimbraPrefIdentityName").FirstOrDefault();
                     // The literal name "DEFAULT" is shown with the localized DEFAULT string.
-                    personality.name = nameEl == null ? "" : (nameEl.Value != "DEFAULT" ? nameEl.Value : SharedObjects.getString("DEFAULT"));
+                    personality.name = nameEl == null ? "" : (nameEl.Value != "DEFAULT" ? nameEl.Value : ZN.getString("DEFAULT"));
 
                     personality.isDefault = nameEl.Value == "DEFAULT";
                     personality.type = personality.isDefault ? PersonalityType.Default : PersonalityType.Identity;
@@ -1126,7 +1158,7 @@ namespace Z_Notifier {
                 else
                     strTotBytes = totalBytes + "B";
 
-                prbar.Text = prbar.Value1 + "% (" + index + "/" + nFiles + " " + SharedObjects.getString("file_completed") + " - " + strTotBytes + " " + SharedObjects.getString("bytesLoaded") + ")";
+                prbar.Text = prbar.Value1 + "% (" + index + "/" + nFiles + " " + ZN.getString("file_completed") + " - " + strTotBytes + " " + ZN.getString("bytesLoaded") + ")";
                 // Lets the form repaint and handle input during the upload, which is how
                 // cancelUpload can be set.
                 System.Windows.Forms.Application.DoEvents();
@@ -1431,6 +1463,68 @@ namespace Z_Notifier {
         }
 
         /// <summary>
+        /// Every page of getContacts, limit contacts a page, until a page comes back empty (a page
+        /// may hold fewer contacts than limit when entries have no address); an address already
+        /// read on an earlier page is not added again.
+        /// </summary>
+        public List<Contact> getAllContacts(bool tryAgainOnError = true, int limit = 100) {
+            return this.readAllPages((start) => this.getContacts(limit, start, tryAgainOnError), limit);
+        }
+
+        /// <summary>
+        /// Every page of getGalContacts, read as getAllContacts reads getContacts.
+        /// </summary>
+        public List<Contact> getAllGalContacts(bool tryAgainOnError = true, int limit = 100) {
+            return this.readAllPages((start) => this.getGalContacts(limit, start, tryAgainOnError), limit);
+        }
+
+        private List<Contact> readAllPages(Func<int, List<Contact>> page, int limit) {
+            List<Contact> contacts = new List<Contact>();
+            List<Contact> read;
+            for (int start = 0; (read = page(start)).Count > 0; start += limit)
+                contacts.AddRange(read.Where(c => !contacts.Any(p => p.email == c.email)));
+            return contacts;
+        }
+
+        /// <summary>
+        /// Mailbox size and quota in bytes, as "used" and "total" (0 when there is no quota). An
+        /// empty dictionary when the call fails.
+        /// </summary>
+        public Dictionary<string, long> getQuota(bool tryAgainOnError = true) {
+            try {
+                StringBuilder strb = new StringBuilder();
+                strb.Append("<?xml version=\"1.0\" encoding=\"utf-8\" ?>");
+                strb.Append("<soap:Envelope xmlns:soap=\"http://www.w3.org/2003/05/soap-envelope\">");
+                strb.Append("<soap:Header>");
+                strb.Append("<context xmlns=\"urn:zimbra\">");
+                strb.Append("<format type=\"xml\"/>");
+                strb.Append("<authToken>" + this.zmAuthToken + "</authToken>");
+                strb.Append("</context>");
+                strb.Append("</soap:Header>");
+                strb.Append("<soap:Body>");
+                strb.Append("<GetInfoRequest xmlns=\"urn:zimbraAccount\" sections=\"mbox,attrs\" />");
+                strb.Append("</soap:Body>");
+                strb.Append("</soap:Envelope>");
+
+                XDocument doc = XDocument.Parse(this.request(strb.ToString()));
+
+                XElement quota = doc.Descendants().Where(p => p.Name.LocalName == "attr" && (string)p.Attribute("name") == "zimbraMailQuota").FirstOrDefault();
+                Dictionary<string, long> result = new Dictionary<string, long>();
+                result["used"] = Int64.Parse(doc.Descendants().Where(p => p.Name.LocalName == "used").First().Value);
+                result["total"] = quota != null ? Int64.Parse(quota.Value) : 0L;
+                return result;
+            } catch (WebException) {
+                if (tryAgainOnError) {
+                    this.refreshAuthToken();
+                    return this.getQuota(false);
+                } else
+                    return new Dictionary<string, long>();
+            } catch (Exception) {
+                return new Dictionary<string, long>();
+            }
+        }
+
+        /// <summary>
         /// Lists the accounts and lists this user may send as or on behalf of. The id
         /// "right:address" keeps the same address under two rights apart.
         /// </summary>
@@ -1473,7 +1567,7 @@ namespace Z_Notifier {
                     personality.email = email;
                     // Send-as entries show the target's name. On-behalf entries prefix it with
                     // this user's name and the localized "on behalf of" text.
-                    personality.name = (type == "sendAs" || type == "sendAsDistList" ? name : this.username + SharedObjects.getString("onBehalfOf") + name);
+                    personality.name = (type == "sendAs" || type == "sendAsDistList" ? name : this.username + ZN.getString("onBehalfOf") + name);
 
 
 

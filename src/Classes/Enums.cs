@@ -37,6 +37,7 @@ namespace Z_Notifier.Classes {
 		Imap = 3,
 		DelegatedAccount = 4,
 		DList = 5,
-		DelegatedDList = 6
+		DelegatedDList = 6,
+		Default = 7
 	}
 }

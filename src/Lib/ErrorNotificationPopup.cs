@@ -26,6 +26,7 @@ namespace Z_Notifier.Lib
             var localAppdata = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
             string path = Path.Combine(localAppdata, "Lornenia", "Z-Notifier", "error.log");
+            System.IO.Directory.CreateDirectory(Path.GetDirectoryName(path));
             IOFile.AppendAllText(path, str.ToString());
             str.Clear();
             Application.Exit();

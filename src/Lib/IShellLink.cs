@@ -84,4 +84,16 @@ namespace Z_Notifier.Lib
 
 
 	#endregion
+
+#if !MONO
+	/// <summary>
+	/// The shell's link object, created through COM and used through IShellLink and IPersistFile.
+	/// </summary>
+	[ComImport]
+	[Guid("00021401-0000-0000-C000-000000000046")]
+	internal class ShellLink
+	{
+	}
+#endif
+
 }

@@ -17,7 +17,7 @@ namespace Z_Notifier.Lib
         {
             try
             {
-                WebRequest req = WebRequest.Create("https://license-server.example/znotifier/check.php");
+                WebRequest req = WebRequest.Create(Properties.Settings.Default.licenseServer + "znotifier/check.php");
                 if (proxyHost != "")
                 {
                     var proxy = new WebProxy(proxyHost, true)

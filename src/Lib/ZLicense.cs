@@ -27,7 +27,7 @@ namespace Z_Notifier.Lib
                     return new LicenseResponse("error", "invalidDomain");
                 }
 
-                WebRequest request = WebRequest.Create("https://license-server.example/app/license/check.php");
+                WebRequest request = WebRequest.Create(Properties.Settings.Default.licenseServer + "app/license/check.php");
 
                 // An empty proxyHost leaves the request's default proxy in place; the true
                 // argument bypasses the proxy for local addresses.

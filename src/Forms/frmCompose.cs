@@ -1,0 +1,7 @@
+using System;
+using System.Windows.Forms;
+
+namespace Z_Notifier.Forms {
+	public class frmCompose : Form {
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+using System.Windows.Forms;
+
+namespace Z_Notifier {
+	public class frmPopup : Form {
+		public frmPopup(string[] args) {
+		}
+	}
+}

@@ -1,0 +1,36 @@
+// Stand-in for System.DirectoryServices.AccountManagement, which Mono lacks: the Windows domain
+// directory seen from this machine. As on Windows, a user is known only inside a domain, here
+// when USERDNSDOMAIN is set; the address is the user name at that domain, in lower case.
+// Outside a domain it throws, as the real directory does.
+using System;
+
+namespace System.DirectoryServices.AccountManagement {
+	public enum ContextType {
+		Machine = 0,
+		Domain = 1,
+		ApplicationDirectory = 2
+	}
+
+	public class PrincipalContext {
+		public PrincipalContext(ContextType contextType) {
+			if (contextType == ContextType.Domain && UserPrincipal.domain() == "") {
+				throw new InvalidOperationException("The server could not be contacted.");
+			}
+		}
+	}
+
+	public class UserPrincipal {
+		public string EmailAddress { get; private set; }
+
+		internal static string domain() {
+			return Environment.GetEnvironmentVariable("USERDNSDOMAIN") ?? "";
+		}
+
+		public static UserPrincipal Current {
+			get {
+				new PrincipalContext(ContextType.Domain);
+				return new UserPrincipal { EmailAddress = (Environment.UserName + "@" + domain()).ToLower() };
+			}
+		}
+	}
+}
