@@ -210,7 +210,7 @@ namespace Z_Notifier {
                     System.Runtime.InteropServices.ComTypes.IPersistFile persistFile = (System.Runtime.InteropServices.ComTypes.IPersistFile)shellLink;
                     persistFile.Save(Path.Combine(vbsdir, "Z-Notifier.lnk"), false);
 
-                    RegistryKey runKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+                    RegistryKey runKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
                     // The Run entry is written when it is missing, empty or points at another
                     // path, keeping autostart on the executable that is running now.
                     if (runKey.GetValue("Z-Notifier") == null || (string)runKey.GetValue("Z-Notifier") == "") {

@@ -51,8 +51,9 @@ namespace Z_Notifier {
 		private void frmSettings_FormClosing(object sender, FormClosingEventArgs e) {
 			try {
 				// With no auth token, closing this window exits the whole program, not just the
-				// form.
-				if (ZN.zimbra.zmAuthToken == "") {
+				// form. Application.Exit closes this form again (Mono raises this event once more),
+				// so that second close only goes on.
+				if (ZN.zimbra.zmAuthToken == "" && e.CloseReason != CloseReason.ApplicationExitCall) {
 					Application.Exit();
 				}
 			}catch(Exception ex) {

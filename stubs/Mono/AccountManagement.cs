@@ -1,6 +1,7 @@
 // Stand-in for System.DirectoryServices.AccountManagement, which Mono lacks: the Windows domain
 // directory seen from this machine. As on Windows, a user is known only inside a domain, here
-// when USERDNSDOMAIN is set; the address is the user name at that domain, in lower case.
+// when USERDNSDOMAIN is set; the address is the user name (USERNAME, as Windows sets it, else
+// the login name) at that domain, in lower case.
 // Outside a domain it throws, as the real directory does.
 using System;
 
@@ -29,7 +30,7 @@ namespace System.DirectoryServices.AccountManagement {
 		public static UserPrincipal Current {
 			get {
 				new PrincipalContext(ContextType.Domain);
-				return new UserPrincipal { EmailAddress = (Environment.UserName + "@" + domain()).ToLower() };
+				return new UserPrincipal { EmailAddress = ((Environment.GetEnvironmentVariable("USERNAME") ?? Environment.UserName) + "@" + domain()).ToLower() };
 			}
 		}
 	}
