@@ -1,6 +1,6 @@
 // Stand-in for the SharpUpdate library (no registry serves it). The feed is an XML file:
-// <sharpUpdate><update appId="..."><version>1.2.0.0</version><url>...</url>
-// <fileName>...</fileName><md5>...</md5><description>...</description></update></sharpUpdate>
+// <sharpUpdate><update appId="..."><version>1.2.0.0</version><url>...</url><md5>...</md5>
+// </update></sharpUpdate>, url relative to the feed.
 using System;
 using System.IO;
 using System.Linq;
