@@ -478,6 +478,7 @@ namespace Z_Notifier {
 			this.txtFindFolders.Name = "txtFindFolders";
 			this.txtFindFolders.ThemeName = "Windows8";
 			this.txtFindFolders.TextChanged += new System.EventHandler(this.txtFindFolders_TextChanged);
+			this.txtFindFolders.KeyDown += new System.Windows.Forms.KeyEventHandler(this.txtFindFolders_KeyDown);
 			// 
 			// cbxTemplate
 			// 

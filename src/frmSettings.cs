@@ -114,6 +114,7 @@ namespace Z_Notifier {
 				cbxAskPassword.Checked = ZN.config.askPassword;
 				txtHost.Text = ZN.config.host;
 				txtPort.Text = ZN.config.port.ToString();
+				txtProxy.Text = ZN.config.proxyHost;
 				txtPassword.Enabled = !cbxAskPassword.Checked;
 				// nupInterval accepts 10–600, nupAutoCloseDelay 5–600 and nupUndoSend 5–60; a
 				// stored value outside its range throws, and the catch skips the rest of the load.

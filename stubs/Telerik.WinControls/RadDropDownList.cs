@@ -17,8 +17,8 @@ namespace Telerik.WinControls.UI.Data {
 
 namespace Telerik.WinControls.UI {
 	/// <summary>
-	/// A ComboBox in DropDownList style. DataSource copies the items of any list and selects the
-	/// first; setting Text selects the item with that exact text (no match: selection unchanged).
+	/// A ComboBox in DropDownList style. DataSource copies the items of any list and selects none;
+	/// setting Text selects the item with that exact text (no match: selection unchanged).
 	/// SelectedIndexChanged fires on every selection change, from code or from the user.
 	/// </summary>
 	public class RadDropDownList : ComboBox, ISupportInitialize {
@@ -37,7 +37,6 @@ namespace Telerik.WinControls.UI {
 				Items.Clear();
 				if (value is IEnumerable list) foreach (object item in list) Items.Add(item);
 				EndUpdate();
-				SelectedIndex = Items.Count > 0 ? 0 : -1;
 			}
 		}
 
