@@ -206,6 +206,11 @@ namespace Z_Notifier {
 
             this.zmAuthToken = auth;
             this.webmailUrlAuth = this.protocol + this.host + ":" + this.port + "/?auth=qp&zauthtoken=" + this.zmAuthToken;
+            // An accepted trusted device is the one later retries send.
+            if (!this.requireTwoFactorAutentication && trustedToken != "" && deviceId != "") {
+                this.trustedToken = trustedToken;
+                this.deviceId = deviceId;
+            }
             return !this.requireTwoFactorAutentication;
         }
 
