@@ -199,10 +199,17 @@ namespace Z_Notifier {
         /// only when the answer is a full session.
         /// </summary>
         public bool refreshAuthToken(string code, string trustedToken, string deviceId) {
+            bool hadSession = this.zmAuthToken != "" && !this.requireTwoFactorAutentication;
             string auth = this.getZMAuthToken(code, trustedToken, deviceId);
 
             if (auth == "")
                 return false;
+
+            // An answer that still waits for a code is no session: a full one held is kept.
+            if (this.requireTwoFactorAutentication && hadSession) {
+                this.requireTwoFactorAutentication = false;
+                return false;
+            }
 
             this.zmAuthToken = auth;
             this.webmailUrlAuth = this.protocol + this.host + ":" + this.port + "/?auth=qp&zauthtoken=" + this.zmAuthToken;

@@ -32,8 +32,9 @@ namespace Z_Notifier.Tests {
 					free.Stop();
 					server = new StandInServer.Server(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mailbox.xml"));
 					server.Start(port);
-					Properties.Settings.Default["licenseServer"] = server.BaseUrl;
 				}
+				// Again on each use: Main's Settings.Upgrade() reloads the setting.
+				Properties.Settings.Default["licenseServer"] = server.BaseUrl;
 				return server;
 			}
 		}
