@@ -2,6 +2,8 @@ using Microsoft.Win32;
 using System;
 using System.Globalization;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
 using Z_Notifier.Properties;
 
 namespace Z_Notifier.Classes {
@@ -34,10 +36,15 @@ namespace Z_Notifier.Classes {
 							} else if(property.PropertyType == typeof(CultureInfo)) {
 								property.SetValue(this, new CultureInfo(registryValue.ToString(), false));
 							} else {
-								// Only the password is Base64-decoded; this mirrors the encoding
-								// done in Save.
+								// Only the password is decrypted; this mirrors the encryption done
+								// in Save. A value saved Base64-encoded by an earlier version is
+								// still read.
 								if(property.Name == "password") {
-									property.SetValue(this, Base64Utils.Base64Decode(registryValue.ToString()));
+									try {
+										property.SetValue(this, Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(registryValue.ToString()), null, DataProtectionScope.CurrentUser)));
+									} catch(CryptographicException) {
+										property.SetValue(this, Base64Utils.Base64Decode(registryValue.ToString()));
+									}
 								}else {
 									property.SetValue(this, registryValue.ToString());
 								}
@@ -81,8 +88,8 @@ namespace Z_Notifier.Classes {
 					Registry.SetValue(CONFIG_ROOT_PATH, prop.Name, ((bool)value) ? 1 : 0);
 				} else {
 					if(prop.Name == "password") {
-						// The password is only Base64-encoded, which anyone can reverse.
-						Registry.SetValue(CONFIG_ROOT_PATH, prop.Name, Base64Utils.Base64Encode(value.ToString()));
+						// The password is encrypted for the current user (DPAPI), then Base64-encoded.
+						Registry.SetValue(CONFIG_ROOT_PATH, prop.Name, Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value.ToString()), null, DataProtectionScope.CurrentUser)));
 					} else {
 						// Other values, including CultureInfo, are passed to Registry.SetValue as
 						// they are.

@@ -116,6 +116,16 @@ namespace Z_Notifier.Tests {
 		}
 
 		[Fact]
+		public void thePasswordIsSavedEncryptedAndAnEarlierBase64OneStillRead() {
+			TestEnv.Reset(c => c.password = "secret");
+			const string key = @"HKEY_CURRENT_USER\SOFTWARE\Lornenia\Z-Notifier";
+			Assert.NotEqual(Base64Utils.Base64Encode("secret"), Microsoft.Win32.Registry.GetValue(key, "password", null));
+			Assert.Equal("secret", new Config(false).password);
+			Microsoft.Win32.Registry.SetValue(key, "password", Base64Utils.Base64Encode("older"));
+			Assert.Equal("older", new Config(false).password);
+		}
+
+		[Fact]
 		public void checkTabSavesTheIntervalsAndTheFoldersAndResetsLastRead() {
 			session(c => c.lastRead = 12345, "2;257;");
 			open("tpgCheck", f => {
