@@ -1110,10 +1110,12 @@ namespace Z_Notifier {
         public bool uploadFile(string file, ZEmail tempEmail, ref long totalBytes, Telerik.WinControls.UI.RadProgressBar prbar = null, List<Z_Notifier.Classes.Attachment> tempAttList = null, int index = 0, int nFiles = 1) {
             try {
             string fileName = Path.GetFileName(file);
+            // Without a bar the progress goes to one that is not shown.
+            prbar = prbar ?? new Telerik.WinControls.UI.RadProgressBar();
 
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(this.protocol + this.host + ":" + this.port + "/service/upload?fmt=extended,raw");
             request.Headers.Add("Content-Disposition", "attachment; filename=\"" + fileName + "\"");
-            request.ContentType = "text/html; charset=UTF-8";
+            request.ContentType = System.Web.MimeMapping.GetMimeMapping(fileName);
 
             // proxy config
             if (this.proxyHost != "") {
@@ -1135,8 +1137,8 @@ namespace Z_Notifier {
             // it.
             request.ContentLength = fileInfo.Length;
 
-            Stream stream = request.GetRequestStream();
-            FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read);
+            using (Stream stream = request.GetRequestStream())
+            using (FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read)) {
             byte[] buffer = new byte[4096];
 
             // The number of chunks plus one. For example, a 10,000-byte file gives 2 + 1 = 3.
@@ -1180,8 +1182,7 @@ namespace Z_Notifier {
                     prbar.Value2 = 0;
                 }
             }
-            fs.Close();
-            stream.Close();
+            }
 
             WebResponse response = null;
             response = request.GetResponse();
@@ -1190,6 +1191,8 @@ namespace Z_Notifier {
             // read the stream response
             StreamReader reader = new StreamReader(streamResponse);
             string jsonresponse = reader.ReadToEnd();
+            reader.Close();
+            response.Close();
 
             // The response is split on commas, and the third field is taken as the aid value with
             // its key and quotes removed.
@@ -1197,21 +1200,21 @@ namespace Z_Notifier {
             string[] strjsonresponse = jsonresponse.Split(',');
             string attId = strjsonresponse[2].Replace("\"aid\":", "").Replace("\"", "");
             string[] name2 = fileName.Split('.');
-            // The name is the text before the first dot and the extension the piece after it. A
+            // The name is the text before the last dot and the extension the piece after it. A
             // name without a dot gets ".file".
-            string name = name2[0];
+            string name = name2.Count() < 2 ? fileName : fileName.Substring(0, fileName.LastIndexOf('.'));
             string ext = "";
             if (name2.Count() < 2)
                 ext = ".file";
             else
-                ext = name2[1];
+                ext = name2[name2.Count() - 1];
 
             FileInfo finfo = new FileInfo(file);
             long tam = finfo.Length;
             // Part number index + 2 and saved false mark the attachment as newly uploaded, so
             // saveDraft and sendMsg send it by aid.
             Z_Notifier.Classes.Attachment att = new Z_Notifier.Classes.Attachment(name, ext, attId, index + 2, tam, false, file);
-            tempAttList.Add(att);
+            (tempAttList ?? tempEmail.attachments).Add(att);
 
             return true;
             } catch(WebException) {
@@ -1563,11 +1566,11 @@ namespace Z_Notifier {
 
                 XDocument doc = XDocument.Parse(auth);
 
-                IEnumerable<XElement> elements = doc.Descendants().Where(p => p.Name.LocalName == "targets");
+                // Every target of every right, each with its right on the enclosing targets.
+                IEnumerable<XElement> elements = doc.Descendants().Where(p => p.Name.LocalName == "target");
 
-                foreach (XElement rights in elements) {
-                    string type = rights.Attribute("right").Value;
-                    XElement target = rights.Descendants().Where(p => p.Name.LocalName == "target").FirstOrDefault();
+                foreach (XElement target in elements) {
+                    string type = target.Parent.Attribute("right").Value;
                     
                     string name = target.Attribute("d") != null ? target.Attribute("d").Value : "";
                     string email = target.Descendants().Where(p => p.Name.LocalName == "email").FirstOrDefault().Attribute("addr").Value;
@@ -1660,11 +1663,12 @@ namespace Z_Notifier {
                 stream.Write(bytes, 0, bytes.Length);
             }
 
-            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            using (StreamReader reader = new StreamReader(response.GetResponseStream())) {
+                string xmlresult = reader.ReadToEnd();
 
-            string xmlresult = new StreamReader(response.GetResponseStream()).ReadToEnd();
-
-            return xmlresult;
+                return xmlresult;
+            }
         }
     }
 }

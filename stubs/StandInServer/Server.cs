@@ -98,10 +98,6 @@ namespace StandInServer {
                 }
                 res.StatusCode = status;
                 res.ContentType = ct;
-                // Chunked on purpose: Mono's HttpWebRequest keeps a connection busy when a
-                // Content-Length body comes in the same read as the headers and the response is
-                // never closed (the client never closes it), so the third request would time out.
-                res.SendChunked = true;
                 res.OutputStream.Write(output, 0, output.Length);
             } catch (Exception e) {
                 Console.Error.WriteLine(e);

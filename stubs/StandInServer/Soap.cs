@@ -87,12 +87,10 @@ namespace StandInServer {
                     break;
                 case "DiscoverRightsRequest":
                     var wanted = Children(req, "right").Select(r => r.Value.Trim()).ToList();
-                    // One targets element per target: the client reads only the first target of each.
-                    foreach (var r in acting.Rights.Where(r => wanted.Count == 0 || wanted.Contains(r.Key))) {
-                        var t = store.ByName(r.Value);
-                        resp.Add(new XElement("targets", At("right", r.Key), new XElement("target",
-                            At("d", t == null ? r.Value : t.Display), new XElement("email", At("addr", r.Value)))));
-                    }
+                    // One targets element per right, holding all its targets.
+                    foreach (var g in acting.Rights.Where(r => wanted.Count == 0 || wanted.Contains(r.Key)).GroupBy(r => r.Key))
+                        resp.Add(new XElement("targets", At("right", g.Key), g.Select(r => new XElement("target",
+                            At("d", store.ByName(r.Value) == null ? r.Value : store.ByName(r.Value).Display), new XElement("email", At("addr", r.Value))))));
                     break;
                 case "GetInfoRequest":
                     resp.Add(new XElement("name", acting.Name), new XElement("used", acting.Msgs.Sum(m => m.Size)),

@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Telerik.WinControls.UI;
 using Xunit;
 using Z_Notifier.Classes;
@@ -32,6 +35,23 @@ namespace Z_Notifier.Tests {
 			Assert.NotEqual("", TestEnv.SignIn().zmAuthToken);
 			Assert.Equal("Test User", new Zimbra(false, "127.0.0.1", TestEnv.Port, User, "", Key).getPrefs()["zimbraPrefFromDisplay"]);
 			Assert.Equal("", new Zimbra(false, "127.0.0.1", TestEnv.Port, User, "", "0" + Key.Substring(1)).zmAuthToken);
+		}
+
+		[Fact]
+		public async Task theSignInGoesThroughTheProxy() {
+			TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
+			proxy.Start();
+			var requestLine = proxy.AcceptTcpClientAsync().ContinueWith(t => {
+				using (TcpClient c = t.Result) {
+					string line = new StreamReader(c.GetStream()).ReadLine();
+					byte[] answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 502 Bad Gateway\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+					c.GetStream().Write(answer, 0, answer.Length);
+					return line;
+				}
+			});
+			new Zimbra(false, "zimbra.test", 7071, User, "secret", "", "http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port);
+			proxy.Stop();
+			Assert.StartsWith("POST http://zimbra.test:7071/service/soap ", await requestLine);
 		}
 
 		[Fact]
@@ -193,7 +213,7 @@ namespace Z_Notifier.Tests {
 		public void personalitiesAreTheDefaultIdentityFirstThenDataSourcesThenRights() {
 			List<Personality> all = TestEnv.SignIn().getAllPersonalities();
 			Assert.Equal(new[] { "Default user@example.test", "Identity sales@example.test", "Imap user@old-imap.test", "Pop3 user@home-pop.test",
-				"Account shared@example.test", "DelegatedAccount boss@example.test" }, all.Select(x => x.type + " " + x.email));
+				"Account shared@example.test", "DelegatedAccount boss@example.test", "DelegatedAccount shared@example.test" }, all.Select(x => x.type + " " + x.email));
 			Assert.Equal(User + ZN.getString("onBehalfOf") + "The Boss", all[5].name);
 		}
 
@@ -263,7 +283,7 @@ namespace Z_Notifier.Tests {
 				Assert.Contains("[BEGIN] " + handler.Name, log);
 			Assert.Equal(8, handlers.Length);
 			Assert.Equal(8, Regex.Matches(log, @"\[END\] Success").Count);
-			foreach (string line in new[] { "Read 6 contacts", "Read 6 GAL contacts", "Read 6 identities", "Read 1 signatures", "/10485760" })
+			foreach (string line in new[] { "Read 6 contacts", "Read 6 GAL contacts", "Read 7 identities", "Read 1 signatures", "/10485760" })
 				Assert.Contains(line, log);
 		}
 
