@@ -218,6 +218,7 @@ namespace Z_Notifier {
                     } else if ((string)runKey.GetValue("Z-Notifier") != Application.ExecutablePath) {
                         runKey.SetValue("Z-Notifier", Application.ExecutablePath);
                     }
+                    runKey.Close();
 
                     string _mapiValue = (string)Registry.GetValue("HKEY_CURRENT_USER\\SOFTWARE\\Clients\\Mail", "", "");
                     // The default mail client is claimed only when it is not already set and the

@@ -82,13 +82,14 @@ namespace Z_Notifier {
 			try {
 				byte[] imageBytes = Convert.FromBase64String(base64String);
                 using (var ms = new MemoryStream(imageBytes, 0, imageBytes.Length))
+                using (Image image = Image.FromStream(ms, true))
                 {
-                    Image image = Image.FromStream(ms, true);
                     if(maxWidth > 0) {
                         int newHeight = image.Height*maxWidth/image.Width;
-                        image = resizeImage(image, maxWidth, newHeight);
+                        return resizeImage(image, maxWidth, newHeight);
                     }
-                    return image;
+                    // A copy: the decoded image needs its stream, which closes here.
+                    return new Bitmap(image);
                 }
 			} catch {
 				return null;
@@ -103,6 +104,7 @@ namespace Z_Notifier {
                         image = resizeImage(image, maxWidth, newHeight);
                     }
                     image.Save(m, ImageFormat.Png);
+                    if(maxWidth > 0) image.Dispose();
                     byte[] imageBytes = m.ToArray();
                     string base64String = Convert.ToBase64String(imageBytes);
                     return base64String;
@@ -114,16 +116,19 @@ namespace Z_Notifier {
 
         public static string getActiveDirectoryUsername() {
             try {
-                PrincipalContext pc = new PrincipalContext(ContextType.Domain);
-                UserPrincipal p = UserPrincipal.Current;
-                return p.EmailAddress;
+                using (PrincipalContext pc = new PrincipalContext(ContextType.Domain))
+                using (UserPrincipal p = UserPrincipal.Current)
+                    return p.EmailAddress;
             }
             catch (Exception) {
                 return "";
             }
         }
 
-        public static void serialize(object obj, string path) {
+        /// <summary>
+        /// Writes obj to path; false when it could not be serialized or written.
+        /// </summary>
+        public static bool serialize(object obj, string path) {
             try {
                 MemoryStream m = new MemoryStream();
                 BinaryFormatter bf = new BinaryFormatter();
@@ -133,8 +138,10 @@ namespace Z_Notifier {
                 string content = buffer.Length + ":" +
                     Convert.ToBase64String(buffer, 0, buffer.Length, Base64FormattingOptions.None);
                 File.WriteAllText(path, content);
+                return true;
             }
             catch {
+                return false;
             }
         }
 

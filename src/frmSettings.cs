@@ -870,12 +870,14 @@ namespace Z_Notifier {
 					// The width must be at least 4/3 of the height; taller images are rejected.
 					if((float)newImage.Width / (float)newImage.Height < 1.333333333f) {
 						MessageBox.Show(ZN.getString("imageWrongFormat"), ZN.getString("appName"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+						newImage.Dispose();
 						return;
 					}
 					// Scaled to width 100 with proportions kept: 400×300 gives 100×75, so the
 					// height never exceeds 75.
 					int newImageHeight = newImage.Height * 100 / newImage.Width;
 					picMessageLogo.Image = ZN.resizeImage(newImage, 100, newImageHeight);
+					newImage.Dispose();
 					customMessageLogo = true;
 					llblRemoveMessageLogo.Show();
 				}
@@ -890,10 +892,12 @@ namespace Z_Notifier {
 					Image newImage = System.Drawing.Image.FromFile(ofdSelector.FileName);
 					if ((float)newImage.Width / (float)newImage.Height < 1.333333333f) {
 						MessageBox.Show(ZN.getString("imageWrongFormat"), ZN.getString("appName"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+						newImage.Dispose();
 						return;
 					}
 					int newImageHeight = newImage.Height * 100 / newImage.Width;
 					picAlertLogo.Image = ZN.resizeImage(newImage, 100, newImageHeight);
+					newImage.Dispose();
 					customAlertLogo = true;
 					llblRemoveAlertLogo.Show();
 				}

@@ -98,10 +98,10 @@ namespace Z_Notifier.Lib
                 dataStream = response.GetResponseStream();
                 StreamReader reader = new StreamReader(dataStream);
                 string responseFromServer = reader.ReadToEnd();
-                var data = serializer.Deserialize<dynamic>(responseFromServer);
                 reader.Close();
                 dataStream.Close();
                 response.Close();
+                var data = serializer.Deserialize<dynamic>(responseFromServer);
                 if (data["status"] == "success")
                 {
                     return data["data"];

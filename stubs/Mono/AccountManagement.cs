@@ -12,7 +12,10 @@ namespace System.DirectoryServices.AccountManagement {
 		ApplicationDirectory = 2
 	}
 
-	public class PrincipalContext {
+	public class PrincipalContext : IDisposable {
+		public void Dispose() {
+		}
+
 		public PrincipalContext(ContextType contextType) {
 			if (contextType == ContextType.Domain && UserPrincipal.domain() == "") {
 				throw new InvalidOperationException("The server could not be contacted.");
@@ -20,8 +23,11 @@ namespace System.DirectoryServices.AccountManagement {
 		}
 	}
 
-	public class UserPrincipal {
+	public class UserPrincipal : IDisposable {
 		public string EmailAddress { get; private set; }
+
+		public void Dispose() {
+		}
 
 		internal static string domain() {
 			return Environment.GetEnvironmentVariable("USERDNSDOMAIN") ?? "";
