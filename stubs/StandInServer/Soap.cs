@@ -90,7 +90,7 @@ namespace StandInServer {
                     // One targets element per right, holding all its targets.
                     foreach (var g in acting.Rights.Where(r => wanted.Count == 0 || wanted.Contains(r.Key)).GroupBy(r => r.Key))
                         resp.Add(new XElement("targets", At("right", g.Key), g.Select(r => new XElement("target",
-                            At("d", store.ByName(r.Value) == null ? r.Value : store.ByName(r.Value).Display), new XElement("email", At("addr", r.Value))))));
+                            At("d", store.ByName(r.Value)?.Display ?? r.Value), new XElement("email", At("addr", r.Value))))));
                     break;
                 case "GetInfoRequest":
                     resp.Add(new XElement("name", acting.Name), new XElement("used", acting.Msgs.Sum(m => m.Size)),
