@@ -142,14 +142,14 @@ namespace Z_Notifier {
                 if (this.password != "") strb.Append("<password>" + System.Security.SecurityElement.Escape(this.password) + "</password>");
                 else {
                     DateTime Jan1st1970 = new DateTime(1970, 1, 1);
-                    DateTime Ts = DateTime.Now;
-                    TimeSpan ts = new TimeSpan(Ts.Ticks - Jan1st1970.Ticks);
-                    TimeSpan offset = System.TimeZone.CurrentTimeZone.GetUtcOffset(Ts);
+                    DateTime now = DateTime.Now;
+                    TimeSpan ts = new TimeSpan(now.Ticks - Jan1st1970.Ticks);
+                    TimeSpan offset = System.TimeZone.CurrentTimeZone.GetUtcOffset(now);
                     // Milliseconds since 1970 in UTC. The span is measured from local now, so the
                     // local UTC offset is subtracted. For example, at UTC+2 a local reading of
                     // 1,700,007,200,000 ms becomes 1,700,000,000,000.
                     Int64 ms = (Int64)ts.TotalMilliseconds - (Int64)offset.TotalMilliseconds;
-                    string timestamp = (ms).ToString();
+                    string timestamp = ms.ToString();
 
                     // When the password is empty the sign-in uses a preauth value instead: an HMAC
                     // over the account, "name", expires "0" and this timestamp. The server checks
@@ -176,9 +176,7 @@ namespace Z_Notifier {
                 }
                 // First() throws when the response has no authToken element. The catch below turns
                 // that, and any network failure, into "".
-                var token = doc.Descendants().Where(p => p.Name.LocalName == "authToken").First().Value;
-
-                return token;
+                return doc.Descendants().Where(p => p.Name.LocalName == "authToken").First().Value;
             } catch (Exception) {
                 // An empty string is the failure signal that refreshAuthToken and the constructor
                 // rely on.
@@ -243,13 +241,11 @@ namespace Z_Notifier {
                     sb.Append("|");
                 }
 
-                sb.Append((String)e.Value);
+                sb.Append(e.Value);
             }
 
-            string prean = sb.ToString();
-
             // Start to generate token by HMACSHA1
-            byte[] value = ae.GetBytes(prean);
+            byte[] value = ae.GetBytes(sb.ToString());
             byte[] hash = myhmacsha1.ComputeHash(value);
             sb = new StringBuilder(hash.Length * 2);
             foreach (byte b in hash) {
@@ -257,9 +253,7 @@ namespace Z_Notifier {
                 sb.AppendFormat("{0:x2}", b);
             }
 
-
-            string Token = sb.ToString();
-            return Token;
+            return sb.ToString();
         }
 
 
@@ -302,9 +296,9 @@ namespace Z_Notifier {
                 strb.Append("</soap:Body>");
                 strb.Append("</soap:Envelope>");
 
-                string auth = this.request(strb.ToString());
+                string response = this.request(strb.ToString());
 
-                XDocument doc = XDocument.Parse(auth);
+                XDocument doc = XDocument.Parse(response);
 
                 var lista = doc.Descendants().Where(p => p.Name.LocalName == "pref").ToList();
 
@@ -345,9 +339,9 @@ namespace Z_Notifier {
                 strb.Append("</soap:Body>");
                 strb.Append("</soap:Envelope>");
 
-                string auth = this.request(strb.ToString());
+                string response = this.request(strb.ToString());
 
-                XDocument doc = XDocument.Parse(auth);
+                XDocument doc = XDocument.Parse(response);
 
                 IEnumerable<XElement> elements = doc.Descendants().Where(p => p.Name.LocalName == "signature");
 
@@ -404,9 +398,9 @@ namespace Z_Notifier {
                 strb.Append("</soap:Body>");
                 strb.Append("</soap:Envelope>");
 
-                string auth = this.request(strb.ToString());
+                string response = this.request(strb.ToString());
 
-                XDocument doc = XDocument.Parse(auth);
+                XDocument doc = XDocument.Parse(response);
                 List<ZFolder> folders = new List<ZFolder>();
 
                 IEnumerable<XElement> elements = doc.Descendants().Where(p => p.Name.LocalName == "link" || p.Name.LocalName == "folder");
@@ -577,14 +571,11 @@ namespace Z_Notifier {
                 strb.Append("</soap:Body>");
                 strb.Append("</soap:Envelope>");
 
-                string auth = this.request(strb.ToString());
+                string response = this.request(strb.ToString());
 
-                XDocument doc = XDocument.Parse(auth);
+                XDocument doc = XDocument.Parse(response);
 
-                XElement msgT = doc.Descendants().Where(p => p.Name.LocalName == "m").First();
-                string id = msgT.Attribute("id").Value;
-
-                return id;
+                return doc.Descendants().Where(p => p.Name.LocalName == "m").First().Attribute("id").Value;
             } catch (WebException) {
                 if (tryAgainOnError) {
                     this.refreshAuthToken();
@@ -698,13 +689,13 @@ namespace Z_Notifier {
                 strb.Append("</soap:Body>");
                 strb.Append("</soap:Envelope>");
 
-                string auth = this.request(strb.ToString());
+                string response = this.request(strb.ToString());
 
-                XDocument doc = XDocument.Parse(auth);
+                XDocument doc = XDocument.Parse(response);
 
                 // First() throws when the response has no m element, so the method reports false.
                 // The element itself is not used.
-                XElement msgT = doc.Descendants().Where(p => p.Name.LocalName == "m").First();
+                doc.Descendants().Where(p => p.Name.LocalName == "m").First();
 
                 return true;
             } catch (WebException) {
@@ -777,9 +768,9 @@ namespace Z_Notifier {
                 strb.Append("</soap:Body>");
                 strb.Append("</soap:Envelope>");
 
-                string auth = this.request(strb.ToString());
+                string response = this.request(strb.ToString());
 
-                XDocument doc = XDocument.Parse(auth);
+                XDocument doc = XDocument.Parse(response);
 
                 IEnumerable<XElement> messages = doc.Descendants().Where(p => p.Name.LocalName == "m");
 
@@ -816,8 +807,7 @@ namespace Z_Notifier {
                             name = emailElement.Attribute("d").Value;
                         }
                     }
-                    Participant fromP = new Participant(email, name, ParticipantType.f);
-                    zmsg.participants.Add(fromP);
+                    zmsg.participants.Add(new Participant(email, name, ParticipantType.f));
 
                     result.Add(zmsg);
                 }
@@ -857,11 +847,11 @@ namespace Z_Notifier {
                 strb.Append("</soap:Body>");
                 strb.Append("</soap:Envelope>");
 
-                string auth = this.request(strb.ToString());
+                string response = this.request(strb.ToString());
                 // Each dfsrc attribute is renamed to src before parsing, so the HTML body carries
                 // src attributes.
-                auth = auth.Replace("dfsrc=\"", "src=\"");
-                XDocument doc = XDocument.Parse(auth);
+                response = response.Replace("dfsrc=\"", "src=\"");
+                XDocument doc = XDocument.Parse(response);
 
                 XElement messages = doc.Descendants().Where(p => p.Name.LocalName == "m").FirstOrDefault();
 
@@ -874,21 +864,20 @@ namespace Z_Notifier {
                 IEnumerable<XElement> messagesParticipants = messages.Descendants().Where(n => n.Name.LocalName == "e");
 
                 foreach (XElement part in messagesParticipants) {
-                    string em = "";
-                    string typ = "";
-                    string pe = "";
+                    string email = "";
+                    string type = "";
+                    string name = "";
                     if (part.Attributes("a").Count() != 0) {
-                        em = part.Attribute("a").Value;
+                        email = part.Attribute("a").Value;
                     }
                     if (part.Attributes("t").Count() != 0) {
-                        typ = part.Attribute("t").Value;
+                        type = part.Attribute("t").Value;
                     }
                     if (part.Attributes("p").Count() != 0) {
-                        pe = part.Attribute("p").Value;
+                        name = part.Attribute("p").Value;
                     }
-                    Participant p = new Participant(em, pe, Participant.getParticipantTypeByName(typ));
 
-                    msg.participants.Add(p);
+                    msg.participants.Add(new Participant(email, name, Participant.getParticipantTypeByName(type)));
                 }
 
                 IEnumerable<XElement> messagesParts = messages.Descendants().Where(n => n.Name.LocalName == "mp");
@@ -938,9 +927,9 @@ namespace Z_Notifier {
                 strb.Append("</soap:Body>");
                 strb.Append("</soap:Envelope>");
 
-                string auth = this.request(strb.ToString());
+                string response = this.request(strb.ToString());
 
-                XDocument doc = XDocument.Parse(auth);
+                XDocument doc = XDocument.Parse(response);
 
                 // First() throws if the response element is absent, which the catch reports as
                 // false.
@@ -986,9 +975,9 @@ namespace Z_Notifier {
                 strb.Append("</soap:Body>");
                 strb.Append("</soap:Envelope>");
 
-                string auth = this.request(strb.ToString());
+                string response = this.request(strb.ToString());
 
-                XDocument doc = XDocument.Parse(auth);
+                XDocument doc = XDocument.Parse(response);
 
                 XElement result = doc.Descendants().Where(p => p.Name.LocalName == "GetIdentitiesResponse").First();
 
@@ -1053,9 +1042,9 @@ namespace Z_Notifier {
                 strb.Append("</soap:Body>");
                 strb.Append("</soap:Envelope>");
 
-                string auth = this.request(strb.ToString());
+                string response = this.request(strb.ToString());
 
-                XDocument doc = XDocument.Parse(auth);
+                XDocument doc = XDocument.Parse(response);
 
                 XElement result = doc.Descendants().Where(p => p.Name.LocalName == "GetDataSourcesResponse").First();
 
@@ -1165,10 +1154,10 @@ namespace Z_Notifier {
 
                 // Thresholds are binary: more than 1,048,576 bytes shows MB and more than 1024
                 // shows KB. For example, 1,572,864 bytes shows "1.5MB".
-                if (totalBytes > 1048576)
-                    strTotBytes = (((double)totalBytes / 1048576)).ToString("N1") + "MB";
-                else if (totalBytes > 1024)
-                    strTotBytes = (((double)totalBytes / 1024)).ToString("N1") + "KB";
+                if (totalBytes > Constants.ONE_MB)
+                    strTotBytes = (totalBytes / Constants.ONE_MB).ToString("N1") + "MB";
+                else if (totalBytes > Constants.ONE_KB)
+                    strTotBytes = (totalBytes / Constants.ONE_KB).ToString("N1") + "KB";
                 else
                     strTotBytes = totalBytes + "B";
 
@@ -1184,8 +1173,7 @@ namespace Z_Notifier {
             }
             }
 
-            WebResponse response = null;
-            response = request.GetResponse();
+            WebResponse response = request.GetResponse();
             Stream streamResponse = response.GetResponseStream();
 
             // read the stream response
@@ -1199,21 +1187,19 @@ namespace Z_Notifier {
             jsonresponse = jsonresponse.Replace("[{", "").Replace("}]", "");
             string[] strjsonresponse = jsonresponse.Split(',');
             string attId = strjsonresponse[2].Replace("\"aid\":", "").Replace("\"", "");
-            string[] name2 = fileName.Split('.');
+            string[] nameParts = fileName.Split('.');
             // The name is the text before the last dot and the extension the piece after it. A
             // name without a dot gets ".file".
-            string name = name2.Count() < 2 ? fileName : fileName.Substring(0, fileName.LastIndexOf('.'));
+            string name = nameParts.Count() < 2 ? fileName : fileName.Substring(0, fileName.LastIndexOf('.'));
             string ext = "";
-            if (name2.Count() < 2)
+            if (nameParts.Count() < 2)
                 ext = ".file";
             else
-                ext = name2[name2.Count() - 1];
+                ext = nameParts[nameParts.Count() - 1];
 
-            FileInfo finfo = new FileInfo(file);
-            long tam = finfo.Length;
             // Part number index + 2 and saved false mark the attachment as newly uploaded, so
             // saveDraft and sendMsg send it by aid.
-            Z_Notifier.Classes.Attachment att = new Z_Notifier.Classes.Attachment(name, ext, attId, index + 2, tam, false, file);
+            Z_Notifier.Classes.Attachment att = new Z_Notifier.Classes.Attachment(name, ext, attId, index + 2, fileInfo.Length, false, file);
             (tempAttList ?? tempEmail.attachments).Add(att);
 
             return true;
@@ -1251,9 +1237,9 @@ namespace Z_Notifier {
                 strb.Append("</soap:Body>");
                 strb.Append("</soap:Envelope>");
 
-                string auth = this.request(strb.ToString());
+                string response = this.request(strb.ToString());
 
-                XDocument doc = XDocument.Parse(auth);
+                XDocument doc = XDocument.Parse(response);
 
                 IEnumerable<XElement> elements = doc.Descendants().Where(p => p.Name.LocalName == "cn");
 
@@ -1263,20 +1249,20 @@ namespace Z_Notifier {
                     string cnId = cn.Attribute("id").Value;
                     string folderId = cn.Attribute("l").Value;
                     List<string> resultEmail = new List<string>();
-                    bool stop = true;
+                    bool more = true;
                     int i = 1;
                     // Reads email, email2, email3 and so on, stopping at the first missing number.
                     // An a element without an n attribute throws and also stops the scan.
-                    while (stop) {
+                    while (more) {
                         try {
                             IEnumerable<XElement> email = cn.Descendants().Where(p => p.Name.LocalName == "a").Where(p => p.Attribute("n").Value == (i > 1 ? ("email" + i) : "email"));
                             if (email.Count() > 0)
                                 resultEmail.Add(email.First().Value);
                             else
-                                stop = false;
+                                more = false;
                             i++;
                         } catch (Exception) {
-                            stop = false;
+                            more = false;
                         }
                     }
 
@@ -1286,9 +1272,8 @@ namespace Z_Notifier {
 
                     // A folder id containing ':' belongs to another account, so the contact is
                     // shared. Folder "13" overrides this and marks it as emailed.
-                    stop = folderId.Contains(":");
                     ContactType type = ContactType.PersonalContact;
-                    if (stop) type = ContactType.SharedContact;
+                    if (folderId.Contains(":")) type = ContactType.SharedContact;
                     if (folderId == "13") type = ContactType.EmailedContact;
                     for (i = 0; i < emails.Length; i++) {
                         if (emails[i].Trim() != "") {
@@ -1346,9 +1331,9 @@ namespace Z_Notifier {
                 strb.Append("</soap:Body>");
                 strb.Append("</soap:Envelope>");
 
-                string auth = this.request(strb.ToString());
+                string response = this.request(strb.ToString());
 
-                XDocument doc = XDocument.Parse(auth);
+                XDocument doc = XDocument.Parse(response);
 
                 XElement result = doc.Descendants().Where(p => p.Name.LocalName == "SearchResponse").First();
 
@@ -1420,9 +1405,9 @@ namespace Z_Notifier {
                 strb.Append("</soap:Body>");
                 strb.Append("</soap:Envelope>");
 
-                string auth = this.request(strb.ToString());
+                string response = this.request(strb.ToString());
 
-                XDocument doc = XDocument.Parse(auth);
+                XDocument doc = XDocument.Parse(response);
 
                 IEnumerable<XElement> elements = doc.Descendants().Where(p => p.Name.LocalName == "cn");
 
@@ -1432,27 +1417,26 @@ namespace Z_Notifier {
                     string cnId = cn.Attribute("id").Value;
                     string folderId = cn.Attribute("l").Value;
                     List<string> resultEmail = new List<string>();
-                    bool stop = true;
+                    bool more = true;
                     int i = 1;
-                    while (stop) {
+                    while (more) {
                         try {
                             IEnumerable<XElement> email = cn.Descendants().Where(p => p.Name.LocalName == "a").Where(p => p.Attribute("n").Value == (i > 1 ? ("email" + i) : "email"));
                             if (email.Count() > 0)
                                 resultEmail.Add(email.First().Value);
                             else
-                                stop = false;
+                                more = false;
                             i++;
                         } catch (Exception) {
-                            stop = false;
+                            more = false;
                         }
                     }
 
                     string[] emails = resultEmail.ToArray();
                     if (emails.Length == 0) continue;
 
-                    stop = folderId.Contains(":");
                     ContactType type = ContactType.PersonalContact;
-                    if (stop) type = ContactType.SharedContact;
+                    if (folderId.Contains(":")) type = ContactType.SharedContact;
                     if (folderId == "13") type = ContactType.EmailedContact;
                     for (i = 0; i < emails.Length; i++) {
                         if (emails[i].Trim() != "") {
@@ -1562,9 +1546,9 @@ namespace Z_Notifier {
                 strb.Append("</soap:Body>");
                 strb.Append("</soap:Envelope>");
 
-                string auth = this.request(strb.ToString());
+                string response = this.request(strb.ToString());
 
-                XDocument doc = XDocument.Parse(auth);
+                XDocument doc = XDocument.Parse(response);
 
                 // Every target of every right, each with its right on the enclosing targets.
                 IEnumerable<XElement> elements = doc.Descendants().Where(p => p.Name.LocalName == "target");
@@ -1665,9 +1649,7 @@ namespace Z_Notifier {
 
             using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
             using (StreamReader reader = new StreamReader(response.GetResponseStream())) {
-                string xmlresult = reader.ReadToEnd();
-
-                return xmlresult;
+                return reader.ReadToEnd();
             }
         }
     }
