@@ -183,21 +183,21 @@ namespace Z_Notifier {
 					rtvFoldersTree.Nodes[0].Checked = rtvFoldersTree.Nodes[0].Nodes.All(n => n.Checked);
 					rtvFoldersTree.NodeCheckedChanged += rtvFoldersTree_NodeCheckedChanged;
 
-					RadTreeNode rootNodet = new RadTreeNode();
-					rootNodet.Text = ZN.getString("mailFolders");
-					rootNodet.Image = colorIcon(Properties.Resources.folder, new Z_Notifier.Classes.ZFolder());
-					rootNodet.Tag = "1";
-					rtvTemplateFolder.Nodes.Add(rootNodet);
+					RadTreeNode templateRootNode = new RadTreeNode();
+					templateRootNode.Text = ZN.getString("mailFolders");
+					templateRootNode.Image = colorIcon(Properties.Resources.folder, new Z_Notifier.Classes.ZFolder());
+					templateRootNode.Tag = "1";
+					rtvTemplateFolder.Nodes.Add(templateRootNode);
 					// Attached before the tree is filled, so the later restore of the template
 					// folder goes through the single-choice rule.
 					rtvTemplateFolder.NodeCheckedChanged += rtvTemplateFolder_NodeCheckedChanged;
 					createFolderTree(rtvTemplateFolder.Nodes[0], ZN.mailboxFolders);
 					
-					RadTreeNode rootNodeA = new RadTreeNode();
-					rootNodeA.Text = ZN.getString("apptFolders");
-					rootNodeA.Image = colorIcon(Properties.Resources.folder, new Z_Notifier.Classes.ZFolder());
-					rootNodeA.Tag = "1";
-					rtvApptFoldersTree.Nodes.Add(rootNodeA);
+					RadTreeNode apptRootNode = new RadTreeNode();
+					apptRootNode.Text = ZN.getString("apptFolders");
+					apptRootNode.Image = colorIcon(Properties.Resources.folder, new Z_Notifier.Classes.ZFolder());
+					apptRootNode.Tag = "1";
+					rtvApptFoldersTree.Nodes.Add(apptRootNode);
 
 					createFolderTree(rtvApptFoldersTree.Nodes[0], ZN.apptFolders);
 					setCheckedFolderIds(rtvApptFoldersTree.Nodes[0], ZN.apptFoldersIds.ToArray());
@@ -220,17 +220,13 @@ namespace Z_Notifier {
 					// A logo in the config overrides the server's; if decoding yields null, the
 					// built-in image is used. Only a config logo counts as custom and offers
 					// removal.
-					Image customMessLogoI = ZN.base64ToImage(ZN.config.messageLogo != "" ? ZN.config.messageLogo : ZN.serverMessageLogo, 100);
-					customMessLogoI = customMessLogoI != null ? customMessLogoI : Properties.Resources.trayIcon_3;
-					picMessageLogo.Image = customMessLogoI;
+					picMessageLogo.Image = ZN.base64ToImage(ZN.config.messageLogo != "" ? ZN.config.messageLogo : ZN.serverMessageLogo, Classes.Constants.maxWidthLogo) ?? Properties.Resources.trayIcon_3;
 					if (ZN.config.messageLogo != "") {
 						customMessageLogo = true;
 						llblRemoveMessageLogo.Show();
 					}
 
-					Image customAlertLogoI = ZN.base64ToImage(ZN.config.alertLogo != "" ? ZN.config.alertLogo : ZN.serverAlertLogo, 100);
-					customAlertLogoI = customAlertLogoI != null ? customAlertLogoI : Properties.Resources.dummyAlarm;
-					picAlertLogo.Image = customAlertLogoI;
+					picAlertLogo.Image = ZN.base64ToImage(ZN.config.alertLogo != "" ? ZN.config.alertLogo : ZN.serverAlertLogo, Classes.Constants.maxWidthLogo) ?? Properties.Resources.dummyAlarm;
 					if (ZN.config.alertLogo != "") {
 						customAlertLogo = true;
 						llblRemoveAlertLogo.Show();
@@ -457,11 +453,10 @@ namespace Z_Notifier {
 					// only test the login; the typed host, port and ssl are what get saved.
 					bool _ssl = host != "" ? ssl : serverConfig["ssl"] == "1";
 					string _host = host != "" ? host : serverConfig["host"];
-					int _port = 0;
-					_port = host != "" ? port : (int.TryParse(serverConfig["port"], out _port) ? _port : 443);
+					int _port = host != "" ? port : (int.TryParse(serverConfig["port"], out _port) ? _port : 443);
 
 
-					Zimbra tmpZimbra = new Zimbra();
+					Zimbra tmpZimbra;
 					if (activeDirectoryUsername != "" && ZN.config.preauthKey != "") {
 						tmpZimbra = new Zimbra(_ssl, _host, _port, username, "", ZN.config.preauthKey, proxyHost);
 					} else {
@@ -481,10 +476,10 @@ namespace Z_Notifier {
 				if (ZN.config.username != username) {
 					ZN.config = new Classes.Config(true);
 
-					string foldersPath2 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Lornenia\\Z-Notifier\\folders";
-					if (File.Exists(foldersPath2)) File.Delete(foldersPath2);
-					string foldersPath3 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Lornenia\\Z-Notifier\\apptFolders";
-					if (File.Exists(foldersPath3)) File.Delete(foldersPath3);
+					string foldersPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Lornenia\\Z-Notifier\\folders";
+					if (File.Exists(foldersPath)) File.Delete(foldersPath);
+					string apptFoldersPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Lornenia\\Z-Notifier\\apptFolders";
+					if (File.Exists(apptFoldersPath)) File.Delete(apptFoldersPath);
 				}
 				ZN.config.username = username;
 				ZN.config.password = password;
@@ -663,10 +658,10 @@ namespace Z_Notifier {
 				ZN.config = new Classes.Config(true);
 				ZN.config.Save();
 
-				string foldersPath2 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Lornenia\\Z-Notifier\\folders";
-				if (File.Exists(foldersPath2)) File.Delete(foldersPath2);
-				string foldersPath3 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Lornenia\\Z-Notifier\\apptFolders";
-				if (File.Exists(foldersPath3)) File.Delete(foldersPath3);
+				string foldersPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Lornenia\\Z-Notifier\\folders";
+				if (File.Exists(foldersPath)) File.Delete(foldersPath);
+				string apptFoldersPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Lornenia\\Z-Notifier\\apptFolders";
+				if (File.Exists(apptFoldersPath)) File.Delete(apptFoldersPath);
 
 				Application.Restart();
 			}
@@ -774,8 +769,8 @@ namespace Z_Notifier {
 			ZN.config.appointmentSound = rddlAppointmentSound.Text;
 			// Only a user-chosen logo is stored, as base64 at size 100; otherwise "" is stored, so
 			// the server logo applies on the next load.
-			ZN.config.messageLogo = customMessageLogo ? ZN.imageToBase64(picMessageLogo.Image, 100) : "";
-			ZN.config.alertLogo = customAlertLogo ? ZN.imageToBase64(picAlertLogo.Image, 100) : "";
+			ZN.config.messageLogo = customMessageLogo ? ZN.imageToBase64(picMessageLogo.Image, Classes.Constants.maxWidthLogo) : "";
+			ZN.config.alertLogo = customAlertLogo ? ZN.imageToBase64(picAlertLogo.Image, Classes.Constants.maxWidthLogo) : "";
 			ZN.config.Save();
 			return true;
 		}
@@ -868,15 +863,15 @@ namespace Z_Notifier {
 				if (ofdSelector.ShowDialog() == DialogResult.OK) {
 					Image newImage = System.Drawing.Image.FromFile(ofdSelector.FileName);
 					// The width must be at least 4/3 of the height; taller images are rejected.
-					if((float)newImage.Width / (float)newImage.Height < 1.333333333f) {
+					if((float)newImage.Width / newImage.Height < 1.333333333f) {
 						MessageBox.Show(ZN.getString("imageWrongFormat"), ZN.getString("appName"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 						newImage.Dispose();
 						return;
 					}
 					// Scaled to width 100 with proportions kept: 400×300 gives 100×75, so the
 					// height never exceeds 75.
-					int newImageHeight = newImage.Height * 100 / newImage.Width;
-					picMessageLogo.Image = ZN.resizeImage(newImage, 100, newImageHeight);
+					int newImageHeight = newImage.Height * Classes.Constants.maxWidthLogo / newImage.Width;
+					picMessageLogo.Image = ZN.resizeImage(newImage, Classes.Constants.maxWidthLogo, newImageHeight);
 					newImage.Dispose();
 					customMessageLogo = true;
 					llblRemoveMessageLogo.Show();
@@ -890,13 +885,13 @@ namespace Z_Notifier {
 			try {
 				if (ofdSelector.ShowDialog() == DialogResult.OK) {
 					Image newImage = System.Drawing.Image.FromFile(ofdSelector.FileName);
-					if ((float)newImage.Width / (float)newImage.Height < 1.333333333f) {
+					if ((float)newImage.Width / newImage.Height < 1.333333333f) {
 						MessageBox.Show(ZN.getString("imageWrongFormat"), ZN.getString("appName"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 						newImage.Dispose();
 						return;
 					}
-					int newImageHeight = newImage.Height * 100 / newImage.Width;
-					picAlertLogo.Image = ZN.resizeImage(newImage, 100, newImageHeight);
+					int newImageHeight = newImage.Height * Classes.Constants.maxWidthLogo / newImage.Width;
+					picAlertLogo.Image = ZN.resizeImage(newImage, Classes.Constants.maxWidthLogo, newImageHeight);
 					newImage.Dispose();
 					customAlertLogo = true;
 					llblRemoveAlertLogo.Show();
@@ -912,9 +907,7 @@ namespace Z_Notifier {
 				if (dialogResult == DialogResult.Yes) {
 					// Reverts to the server logo, or to the built-in one when that does not
 					// decode; saving then stores an empty logo.
-					Image customMessLogoI = ZN.base64ToImage(ZN.serverMessageLogo, 100);
-					customMessLogoI = customMessLogoI != null ? customMessLogoI : Properties.Resources.trayIcon_3;
-					picMessageLogo.Image = customMessLogoI;
+					picMessageLogo.Image = ZN.base64ToImage(ZN.serverMessageLogo, Classes.Constants.maxWidthLogo) ?? Properties.Resources.trayIcon_3;
 					customMessageLogo = false;
 					llblRemoveMessageLogo.Hide();
 				}
@@ -927,9 +920,7 @@ namespace Z_Notifier {
 			try {
 				DialogResult dialogResult = MessageBox.Show(ZN.getString("removeLogo"), ZN.getString("warning"), MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
 				if (dialogResult == DialogResult.Yes) {
-					Image customAlertLogoI = ZN.base64ToImage(ZN.serverAlertLogo, 100);
-					customAlertLogoI = customAlertLogoI != null ? customAlertLogoI : Properties.Resources.dummyAlarm;
-					picAlertLogo.Image = customAlertLogoI;
+					picAlertLogo.Image = ZN.base64ToImage(ZN.serverAlertLogo, Classes.Constants.maxWidthLogo) ?? Properties.Resources.dummyAlarm;
 					customAlertLogo = false;
 					llblRemoveAlertLogo.Hide();
 				}
