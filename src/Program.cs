@@ -118,28 +118,27 @@ namespace Z_Notifier {
                 ZN.licenseDaysLeft = (int)rm["days"];
                 ZN.licenseTrial = (rm["trial"] == "1");
 
-                dynamic _rm = Lib.ZConfig.getConfig(username, rm["data_url"], proxyHost);
-                ZN.serverMessageLogo = (string)_rm["message_logo"];
-                ZN.serverAlertLogo = (string)_rm["alert_logo"];
-                ZN.checkUpdate = (_rm["check_update"] == "1");
+                dynamic serverConfig = Lib.ZConfig.getConfig(username, rm["data_url"], proxyHost);
+                ZN.serverMessageLogo = (string)serverConfig["message_logo"];
+                ZN.serverAlertLogo = (string)serverConfig["alert_logo"];
+                ZN.checkUpdate = (serverConfig["check_update"] == "1");
 
                 // A non-empty local host overrides all three server-provided values (ssl, host,
                 // port), so they never mix sources.
-                bool s = (ZN.config.host != "" ? ZN.config.ssl : _rm["ssl"] == "1");
-                string host = (ZN.config.host != "" ? ZN.config.host : _rm["host"]);
-                int port = 0;
+                bool ssl = (ZN.config.host != "" ? ZN.config.ssl : serverConfig["ssl"] == "1");
+                string host = (ZN.config.host != "" ? ZN.config.host : serverConfig["host"]);
                 // A locally configured host also takes its port from local config. Otherwise the
                 // server's "port" is used, and 443 if it does not parse as an integer; for example
                 // "8443" gives 8443 and "" gives 443.
-                port = ZN.config.host != "" ? ZN.config.port : (int.TryParse(_rm["port"], out port) ? port : 443);
+                int port = ZN.config.host != "" ? ZN.config.port : (int.TryParse(serverConfig["port"], out port) ? port : 443);
 
                 // These branches must test the same conditions in the same order as the credential
                 // selection above, so the login uses the credentials picked there.
                 // Pre-authentication wins when both are configured.
                 if (adUsername != "" && ZN.config.preauthKey != "") {
-                    ZN.zimbra = new Zimbra(s, host, port, adUsername, "", preauthKey, proxyHost);
+                    ZN.zimbra = new Zimbra(ssl, host, port, adUsername, "", preauthKey, proxyHost);
                 } else if (ZN.config.username != "" && ZN.config.password != "") {
-                    ZN.zimbra = new Zimbra(s, host, port, username, password, "", proxyHost);
+                    ZN.zimbra = new Zimbra(ssl, host, port, username, password, "", proxyHost);
                 }
 
                 // A stored trusted-device token is tried first so the user is not asked for a code
@@ -197,18 +196,18 @@ namespace Z_Notifier {
                         return;
                     }
 
-                    string vbsdir = Environment.GetFolderPath(Environment.SpecialFolder.SendTo);
+                    string sendToDir = Environment.GetFolderPath(Environment.SpecialFolder.SendTo);
                     // The Send To shortcut is deleted and recreated on each start so it always
                     // points at the current executable location.
-                    if (File.Exists(vbsdir + "\\Z-Notifier.lnk")) {
-                        System.IO.File.Delete(vbsdir + "\\Z-Notifier.lnk");
+                    if (File.Exists(sendToDir + "\\Z-Notifier.lnk")) {
+                        System.IO.File.Delete(sendToDir + "\\Z-Notifier.lnk");
                     }
 
                     IShellLink shellLink = (IShellLink)new ShellLink();
                     shellLink.SetDescription("Z-Notifier");
                     shellLink.SetPath(Assembly.GetExecutingAssembly().Location);
                     System.Runtime.InteropServices.ComTypes.IPersistFile persistFile = (System.Runtime.InteropServices.ComTypes.IPersistFile)shellLink;
-                    persistFile.Save(Path.Combine(vbsdir, "Z-Notifier.lnk"), false);
+                    persistFile.Save(Path.Combine(sendToDir, "Z-Notifier.lnk"), false);
 
                     RegistryKey runKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
                     // The Run entry is written when it is missing, empty or points at another
@@ -220,11 +219,11 @@ namespace Z_Notifier {
                     }
                     runKey.Close();
 
-                    string _mapiValue = (string)Registry.GetValue("HKEY_CURRENT_USER\\SOFTWARE\\Clients\\Mail", "", "");
+                    string defaultMailClient = (string)Registry.GetValue("HKEY_CURRENT_USER\\SOFTWARE\\Clients\\Mail", "", "");
                     // The default mail client is claimed only when it is not already set and the
                     // user has not opted out. The client registration below is written every time
                     // regardless.
-                    if (_mapiValue != "Z-Notifier" && !ZN.config.preventSetDefaultMapi) {
+                    if (defaultMailClient != "Z-Notifier" && !ZN.config.preventSetDefaultMapi) {
                         Registry.SetValue(@"HKEY_CURRENT_USER\SOFTWARE\Clients\Mail", "",
                                                                                         "Z-Notifier");
                     }
