@@ -23,48 +23,47 @@ namespace Z_Notifier.Classes {
 				foreach(PropertyInfo prop in props) {
 					try {
 						object registryValue = Registry.GetValue(CONFIG_ROOT_PATH, prop.Name, null);
-						PropertyInfo property = GetType().GetProperty(prop.Name);
 						if(registryValue != null) {
 							// Booleans are saved as 1 or 0, which Convert.ToBoolean reads back as
 							// true or false.
-							if(property.PropertyType == typeof(bool)) {
-								property.SetValue(this, Convert.ToBoolean(registryValue));
-							} else if(property.PropertyType == typeof(int)) {
-								property.SetValue(this, Convert.ToInt32(registryValue));
-							} else if(property.PropertyType == typeof(long)) {
-								property.SetValue(this, Convert.ToInt64(registryValue));
-							} else if(property.PropertyType == typeof(CultureInfo)) {
-								property.SetValue(this, new CultureInfo(registryValue.ToString(), false));
+							if(prop.PropertyType == typeof(bool)) {
+								prop.SetValue(this, Convert.ToBoolean(registryValue));
+							} else if(prop.PropertyType == typeof(int)) {
+								prop.SetValue(this, Convert.ToInt32(registryValue));
+							} else if(prop.PropertyType == typeof(long)) {
+								prop.SetValue(this, Convert.ToInt64(registryValue));
+							} else if(prop.PropertyType == typeof(CultureInfo)) {
+								prop.SetValue(this, new CultureInfo(registryValue.ToString(), false));
 							} else {
 								// Only the password is decrypted; this mirrors the encryption done
 								// in Save. A value saved Base64-encoded by an earlier version is
 								// still read.
-								if(property.Name == "password") {
+								if(prop.Name == "password") {
 									try {
-										property.SetValue(this, Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(registryValue.ToString()), null, DataProtectionScope.CurrentUser)));
+										prop.SetValue(this, Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(registryValue.ToString()), null, DataProtectionScope.CurrentUser)));
 									} catch(CryptographicException) {
-										property.SetValue(this, Base64Utils.Base64Decode(registryValue.ToString()));
+										prop.SetValue(this, Base64Utils.Base64Decode(registryValue.ToString()));
 									}
 								}else {
-									property.SetValue(this, registryValue.ToString());
+									prop.SetValue(this, registryValue.ToString());
 								}
 							}
 						} else {
 							//se sono qui il valore non è presente su registro, leggo dal config
 							object value = Settings.Default.GetType().GetProperty(prop.Name).GetValue(Settings.Default);
 							if(value != null) {
-								if(property.PropertyType == typeof(bool)) {
-									property.SetValue(this, Convert.ToBoolean(value));
-								} else if(property.PropertyType == typeof(int)) {
-									property.SetValue(this, Convert.ToInt32(value));
-								} else if(property.PropertyType == typeof(long)) {
-									property.SetValue(this, Convert.ToInt64(value));
-								} else if(property.PropertyType == typeof(CultureInfo)) {
-									property.SetValue(this, new CultureInfo(value.ToString(), false));
+								if(prop.PropertyType == typeof(bool)) {
+									prop.SetValue(this, Convert.ToBoolean(value));
+								} else if(prop.PropertyType == typeof(int)) {
+									prop.SetValue(this, Convert.ToInt32(value));
+								} else if(prop.PropertyType == typeof(long)) {
+									prop.SetValue(this, Convert.ToInt64(value));
+								} else if(prop.PropertyType == typeof(CultureInfo)) {
+									prop.SetValue(this, new CultureInfo(value.ToString(), false));
 								} else {
 									// The password fallback is not decoded, so the Settings value
 									// is taken as plain text.
-									property.SetValue(this, value.ToString());
+									prop.SetValue(this, value.ToString());
 								}
 							}
 						}
@@ -81,7 +80,7 @@ namespace Z_Notifier.Classes {
 		public void Save() {
 			PropertyInfo[] props = GetType().GetProperties();
 			foreach(PropertyInfo prop in props) {
-				object value = GetType().GetProperty(prop.Name).GetValue(this);
+				object value = prop.GetValue(this);
 				// A null property value throws here and stops saving the remaining properties.
 				if(value.GetType() == typeof(bool)) {
 					// Booleans are stored as 1 or 0 so the constructor can convert them back.
